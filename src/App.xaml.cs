@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace UptimeMonitorUI
+{
+	/// <summary>
+	/// Aplicação da interface.
+	/// </summary>
+	public partial class App : Application
+	{
+	}
+}
