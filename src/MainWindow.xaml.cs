@@ -25,8 +25,10 @@ namespace UptimeMonitorUI
 		private Serial serial;
 		// Configurações de usuário
 		private UserSettings settings;
+		// Thread que aguarda a recuperação do sinal para exibir o alerta
+		private Thread recoveryWaiter;
 		// Relatórios de interrupção
-		private ObservableCollection<DowntimeReport> _reportList;
+		private ObservableCollection<DowntimeReport> _reportList = new ObservableCollection<DowntimeReport>();
 		public ObservableCollection<DowntimeReport> ReportList { get { return _reportList; } }
 		
 		/// <summary>
@@ -37,8 +39,8 @@ namespace UptimeMonitorUI
 		/// </remarks>
 		public MainWindow()
 		{
-			// Runs before InitializeComponent so that settings and _reportList exist before the
-			// XAML binding reads ReportList and before Window_Loaded reads
+			// Runs before InitializeComponent so that settings exist and _reportList is filled
+			// before the XAML binding reads ReportList and before Window_Loaded reads
 			// settings.RepositoryPath.
 			LoadReportList();
 			InitializeComponent();
@@ -257,8 +259,31 @@ namespace UptimeMonitorUI
 			LoadReportList();
 		}
 
+		/// <summary>
+		/// Com o sinal fora, inicia uma única espera pela sua recuperação, para alertar uma vez por queda.
+		/// </summary>
 		private void ShowRecoveredSignalMessageBox()
 		{
+			if (ServiceHandler.SignalStatus == ISPSignal.Off && (recoveryWaiter == null || !recoveryWaiter.IsAlive))
+			{
+				recoveryWaiter = new Thread(new ThreadStart(WaitForRecoveredSignal));
+				recoveryWaiter.Start();
+			}
+		}
+
+		/// <summary>
+		/// Aguarda o sinal sair de Off e, se voltou (On), exibe o alerta; com o serviço parado (Unknown), nada.
+		/// </summary>
+		/// <remarks>
+		/// Método executado em uma thread separada.
+		/// </remarks>
+		private void WaitForRecoveredSignal()
+		{
+			while (ServiceHandler.SignalStatus == ISPSignal.Off)
+				Thread.Sleep(500);
+
+			if (ServiceHandler.SignalStatus == ISPSignal.On)
+				this.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show("The signal was recovered.", "Signal", MessageBoxButton.OK, MessageBoxImage.Information)));
 		}
 	}
 }
