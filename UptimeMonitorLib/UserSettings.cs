@@ -9,7 +9,7 @@ namespace UptimeMonitorLib
 		public string RepositoryPath { get; set; }
 		// Exibe o alerta de sinal recuperado
 		public bool IsAlertEnabled { get; set; }
-		// Indica que o sinal ainda não voltou depois de uma queda
+		// Indica que o sinal voltou depois de uma queda
 		public bool IsRecoveredSignal { get; set; }
 		// Servidor que o serviço pinga
 		public string Server { get; set; } = "www.google.com";

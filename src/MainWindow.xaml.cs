@@ -25,8 +25,8 @@ namespace UptimeMonitorUI
 		private Serial serial;
 		// Configurações de usuário
 		private UserSettings settings;
-		// Thread que aguarda a recuperação do sinal para exibir o alerta
-		private Thread recoveryWaiter;
+		// Indica que o sinal esteve fora desde a última atualização com sinal
+		private bool wasSignalOff;
 		// Relatórios de interrupção
 		private ObservableCollection<DowntimeReport> _reportList = new ObservableCollection<DowntimeReport>();
 		public ObservableCollection<DowntimeReport> ReportList { get { return _reportList; } }
@@ -148,7 +148,9 @@ namespace UptimeMonitorUI
 				case ISPSignal.On:
 					lblSignalStatus.Foreground = System.Windows.Media.Brushes.Green;
 					ctlProgressBar.Foreground = System.Windows.Media.Brushes.LimeGreen;
-					settings.IsRecoveredSignal = false;
+					// o sinal foi recuperado se estava fora
+					settings.IsRecoveredSignal = wasSignalOff;
+					wasSignalOff = false;
 					break;
 				case ISPSignal.Off:
 					lblSignalStatus.Foreground = System.Windows.Media.Brushes.Red;
@@ -157,13 +159,16 @@ namespace UptimeMonitorUI
 					// When the signal is Off the bar is filled to its maximum, so a timeout shows
 					// as a full red bar instead of a latency value.
 					ctlProgressBar.Value = ctlProgressBar.Maximum;
-					settings.IsRecoveredSignal = true;
+					settings.IsRecoveredSignal = false;
+					wasSignalOff = true;
 					break;
 				case ISPSignal.Unknown:
 					lblLatency.Content = "";
 					ctlProgressBar.Value = 0;
 					lblSignalStatus.Foreground = System.Windows.Media.Brushes.Black;
-					settings.IsRecoveredSignal = true;
+					// serviço parado ou ainda sem resposta: nenhuma queda a recuperar
+					settings.IsRecoveredSignal = false;
+					wasSignalOff = false;
 					break;
 			}
 
@@ -180,8 +185,8 @@ namespace UptimeMonitorUI
 					break;
 			}
 
-			// While the signal is Off or Unknown, IsRecoveredSignal is true, so with alerts
-			// enabled every 500 ms tick reloads the report list from disk.
+			// IsRecoveredSignal is true only at the update where the signal is back On after
+			// being Off, so with alerts enabled the list shows the new report and one alert is shown.
 			if (settings.IsRecoveredSignal && settings.IsAlertEnabled)
 			{
 				LoadReportList();
@@ -260,30 +265,11 @@ namespace UptimeMonitorUI
 		}
 
 		/// <summary>
-		/// Com o sinal fora, inicia uma única espera pela sua recuperação, para alertar uma vez por queda.
+		/// Exibe o alerta de sinal recuperado.
 		/// </summary>
 		private void ShowRecoveredSignalMessageBox()
 		{
-			if (ServiceHandler.SignalStatus == ISPSignal.Off && (recoveryWaiter == null || !recoveryWaiter.IsAlive))
-			{
-				recoveryWaiter = new Thread(new ThreadStart(WaitForRecoveredSignal));
-				recoveryWaiter.Start();
-			}
-		}
-
-		/// <summary>
-		/// Aguarda o sinal sair de Off e, se voltou (On), exibe o alerta; com o serviço parado (Unknown), nada.
-		/// </summary>
-		/// <remarks>
-		/// Método executado em uma thread separada.
-		/// </remarks>
-		private void WaitForRecoveredSignal()
-		{
-			while (ServiceHandler.SignalStatus == ISPSignal.Off)
-				Thread.Sleep(500);
-
-			if (ServiceHandler.SignalStatus == ISPSignal.On)
-				this.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show("The signal was recovered.", "Signal", MessageBoxButton.OK, MessageBoxImage.Information)));
+			MessageBox.Show("The signal was recovered.", "Signal", MessageBoxButton.OK, MessageBoxImage.Information);
 		}
 	}
 }
