@@ -242,14 +242,14 @@ namespace UptimeMonitorUI
 			catch (Exception ex)
 			{
 				//Trata a falha na desserialização das configurações do usuário ou um erro na lista de relatórios.
-				if ((ex is System.IO.IOException || ex is ArgumentException) && settings == null)
+				if ((ex is IOException || ex is ArgumentException) && settings == null)
 				{
 					settings = new UserSettings();
 					settings.IsAlertEnabled = true;
 					settings.RepositoryPath = "";
 					serial.SerializeUserSettings(settings);
 				}
-				else if ((ex is System.IO.IOException || ex is ArgumentException) && settings != null)
+				else if ((ex is IOException || ex is ArgumentException) && settings != null)
 				{
 					settings.RepositoryPath = "";
 					serial.SerializeUserSettings(settings);
